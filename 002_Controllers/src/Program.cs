@@ -3,10 +3,8 @@ using DORBENO.Api.Extensions;
 using DORBENO.Api.Middleware;
 using FluentValidation.AspNetCore;
 using DORBENO.Api.OptionsSetup;
-using DORBENO.Core.Config;
+using DORBENO.Services;
 using Serilog;
-using DORBENO.Api.Filters;
-using DORBENO.Core.DTO.Common;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Server.IISIntegration;
@@ -112,6 +110,12 @@ internal class Program
         });
 
         var app = builder.Build();
+
+        // Creates the SQLite schema on first start.
+        using (var scope = app.Services.CreateScope())
+        {
+            scope.ServiceProvider.GetRequiredService<DorbenoDbContext>().Database.EnsureCreated();
+        }
 
         // Configure the HTTP request pipeline.
         app.UseRouting();

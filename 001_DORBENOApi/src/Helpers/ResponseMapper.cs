@@ -8,7 +8,7 @@ namespace DORBENO.Api.Helpers
     /// Helper class for mapping service responses to HTTP responses.
     /// </summary>
     /// <typeparam name="T">The type of the response model.</typeparam>
-    internal static class ResponseMapper<T> where T : class
+    internal static class ResponseMapper<T>
     {
         /// <summary>
         /// Maps the service response to an appropriate HTTP response.

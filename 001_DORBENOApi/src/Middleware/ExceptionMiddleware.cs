@@ -48,12 +48,12 @@ namespace DORBENO.Api.Middleware
         {
             context.Response.ContentType = "application/json";
             // Only NotFoundException and ForbiddenAccessException have their own mapping; every
-            // other exception type falls to the default arm.
+            // other exception type is an internal server error.
             context.Response.StatusCode = exception switch
             {
                 NotFoundException => StatusCodes.Status404NotFound,
                 ForbiddenAccessException => StatusCodes.Status403Forbidden,
-                _ => StatusCodes.Status404NotFound
+                _ => StatusCodes.Status500InternalServerError
             };
 
             // The response body holds the status code and the exception message, for example

@@ -23,7 +23,7 @@ namespace DORBENO.Api.Middleware
         /// Invokes the middleware to add request-specific context to the logging framework.
         /// </summary>
         /// <param name="context">The HTTP context.</param>
-        public Task Invoke(HttpContext context)
+        public async Task Invoke(HttpContext context)
         {
             // Reuses the caller's correlation id when the header is present and otherwise creates
             // a new GUID, so every response carries one.
@@ -34,9 +34,9 @@ namespace DORBENO.Api.Middleware
 
             using (LogContext.PushProperty("CorrelationId", correlationId))
             {
-                // The property is popped when this method returns the task, before the task
-                // finishes, so awaited parts of the pipeline may log without it.
-                return _next(context);
+                // The rest of the pipeline is awaited inside the using, so the property stays on
+                // every log line of the request.
+                await _next(context);
             }
         }
     }

@@ -1,0 +1,19 @@
+namespace DORBENO.Core.Entities;
+
+/// <summary>
+/// A field of a document template.
+/// </summary>
+public class DocumentTemplateField
+{
+    public int Id { get; set; }
+
+    public int DocumentTemplateId { get; set; }
+
+    public string Name { get; set; } = string.Empty;
+
+    public string FieldType { get; set; } = string.Empty;
+
+    public bool IsRequired { get; set; }
+
+    public int Order { get; set; }
+}

@@ -1,0 +1,35 @@
+using DORBENO.Core.Ldap;
+using DORBENO.Core.Services;
+using DORBENO.Services.Helpers;
+using DORBENO.Stubs;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace DORBENO.Services.Extensions;
+
+/// <summary>
+/// Registers the service layer in the IoC container.
+/// </summary>
+public static class ServiceCollectionExtensions
+{
+    /// <summary>
+    /// Registers the database, the sign-in directory and the services.
+    /// </summary>
+    /// <param name="services">The service collection to register to.</param>
+    /// <param name="configuration">The application configuration.</param>
+    /// <returns>The service collection.</returns>
+    public static IServiceCollection RegisterServices(this IServiceCollection services, IConfiguration configuration)
+    {
+        services.AddDbContext<DorbenoDbContext>(options =>
+            options.UseSqlite(configuration.GetConnectionString("DefaultConnection")));
+
+        // Stand-in for the LDAP / Active Directory server: users and groups come from a JSON file.
+        services.AddSingleton<ILdapService, JsonLdapService>();
+
+        services.AddScoped<RightsHelper>();
+        services.AddScoped<IAuthenticationService, AuthenticationService>();
+
+        return services;
+    }
+}
