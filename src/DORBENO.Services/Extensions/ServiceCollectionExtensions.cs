@@ -1,7 +1,12 @@
+using DORBENO.Core.DTO.IAdmin.Reports;
 using DORBENO.Core.Ldap;
 using DORBENO.Core.Services;
+using DORBENO.Core.Services.IAdmin;
+using DORBENO.Services.Admin;
+using DORBENO.Services.Admin.Validators;
 using DORBENO.Services.Helpers;
 using DORBENO.Stubs;
+using FluentValidation;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -29,6 +34,8 @@ public static class ServiceCollectionExtensions
 
         services.AddScoped<RightsHelper>();
         services.AddScoped<IAuthenticationService, AuthenticationService>();
+        services.AddScoped<IReportsService, ReportsService>();
+        services.AddScoped<IValidator<CreateReportRequestDTO>, CreateReportRequestValidator>();
 
         return services;
     }
