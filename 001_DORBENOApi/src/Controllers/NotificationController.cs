@@ -1,10 +1,8 @@
-using DORBENO.Api.Dto.MapsterConfiguration;
 using DORBENO.Api.Dto.RequestModel;
 using DORBENO.Api.ViewModels.Forms;
 using DORBENO.Core.DTO;
 using DORBENO.Core.Models.Request;
 using DORBENO.Core.Services;
-using DORBENO.Services.Exceptions;
 using Mapster;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -77,7 +75,7 @@ namespace DORBENO.Api.Controllers
                 var response = await _notificationService.GetNotificationAsync(id, userName);
 
                 if (response == null) return NotFound($"Notification with id {id} not found");
-                if (response.Code != DORBENO.Core.Enums.ResponseCodeEnum.Success)
+                if (response.Code != DORBENO.Core.Enums.ResponseCode.Success)
                     return Helpers.ResponseMapper<NotificationItemViewModel>.MapServiceResponse(response.Adapt<DORBENO.Core.Models.CodeResponse<NotificationItemViewModel>>());
 
                 var viewModel = response.ResponseModel.Adapt<NotificationItemViewModel>();
@@ -168,7 +166,7 @@ namespace DORBENO.Api.Controllers
                
                 var response = await _notificationService.MarkAsReadAsync(id, userName);
 
-                if (response.Code == DORBENO.Core.Enums.ResponseCodeEnum.NotFound)
+                if (response.Code == DORBENO.Core.Enums.ResponseCode.NotFound)
                     return NotFound(response.Message);
                 return Helpers.ResponseMapper<string>.MapServiceResponse(response);
             }
@@ -197,7 +195,7 @@ namespace DORBENO.Api.Controllers
 
                 var response = await _notificationService.DeleteNotificationAsync(id, userName);
 
-                if (response.Code == DORBENO.Core.Enums.ResponseCodeEnum.NotFound)
+                if (response.Code == DORBENO.Core.Enums.ResponseCode.NotFound)
                     return NotFound(response.Message);
 
                 return Helpers.ResponseMapper<string>.MapServiceResponse(response);

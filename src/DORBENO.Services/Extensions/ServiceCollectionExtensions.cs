@@ -29,6 +29,7 @@ public static class ServiceCollectionExtensions
 
         services.AddScoped<RightsHelper>();
         services.AddScoped<IAuthenticationService, AuthenticationService>();
+        services.AddScoped<INotificationService, NotificationService>();
 
         return services;
     }
