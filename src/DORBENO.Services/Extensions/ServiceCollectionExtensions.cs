@@ -36,6 +36,7 @@ public static class ServiceCollectionExtensions
         services.AddScoped<IAuthenticationService, AuthenticationService>();
         services.AddScoped<IReportsService, ReportsService>();
         services.AddScoped<IValidator<CreateReportRequestDTO>, CreateReportRequestValidator>();
+        services.AddScoped<INotificationService, NotificationService>();
 
         return services;
     }
