@@ -1,5 +1,7 @@
 using DORBENO.Core.Ldap;
 using DORBENO.Core.Services;
+using DORBENO.Core.Services.IAdmin;
+using DORBENO.Services.Admin;
 using DORBENO.Services.Helpers;
 using DORBENO.Stubs;
 using Microsoft.EntityFrameworkCore;
@@ -29,6 +31,9 @@ public static class ServiceCollectionExtensions
 
         services.AddScoped<RightsHelper>();
         services.AddScoped<IAuthenticationService, AuthenticationService>();
+        services.AddScoped<ISchedulesService, SchedulesService>();
+        services.AddScoped<IScheduleTasksService, ScheduleTasksService>();
+        services.AddScoped<IServersService, ServersService>();
 
         return services;
     }
