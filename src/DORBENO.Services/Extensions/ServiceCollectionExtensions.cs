@@ -37,6 +37,9 @@ public static class ServiceCollectionExtensions
         services.AddScoped<IReportsService, ReportsService>();
         services.AddScoped<IValidator<CreateReportRequestDTO>, CreateReportRequestValidator>();
         services.AddScoped<INotificationService, NotificationService>();
+        services.AddScoped<ISchedulesService, SchedulesService>();
+        services.AddScoped<IScheduleTasksService, ScheduleTasksService>();
+        services.AddScoped<IServersService, ServersService>();
 
         return services;
     }
