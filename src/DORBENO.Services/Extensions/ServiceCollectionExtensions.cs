@@ -29,6 +29,11 @@ public static class ServiceCollectionExtensions
 
         services.AddScoped<RightsHelper>();
         services.AddScoped<IAuthenticationService, AuthenticationService>();
+        services.AddScoped<IProcessService, ProcessService>();
+        services.AddScoped<IProcessDocumentTemplateRightsService, ProcessDocumentTemplateRightsService>();
+        services.AddScoped<IQueueService, QueueService>();
+        services.AddScoped<IRightsService, RightsService>();
+        services.AddScoped<IConnectionService, ConnectionService>();
 
         return services;
     }
