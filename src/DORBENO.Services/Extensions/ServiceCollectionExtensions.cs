@@ -40,6 +40,11 @@ public static class ServiceCollectionExtensions
         services.AddScoped<ISchedulesService, SchedulesService>();
         services.AddScoped<IScheduleTasksService, ScheduleTasksService>();
         services.AddScoped<IServersService, ServersService>();
+        services.AddScoped<IProcessService, ProcessService>();
+        services.AddScoped<IProcessDocumentTemplateRightsService, ProcessDocumentTemplateRightsService>();
+        services.AddScoped<IQueueService, QueueService>();
+        services.AddScoped<IRightsService, RightsService>();
+        services.AddScoped<IConnectionService, ConnectionService>();
 
         return services;
     }
