@@ -1,4 +1,3 @@
-using DORBENO.Api.Dto.QueryObject;
 using DORBENO.Api.Enum;
 using DORBENO.Api.Helpers;
 using DORBENO.Api.ViewModels.WorkItem;

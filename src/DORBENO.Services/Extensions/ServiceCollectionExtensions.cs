@@ -29,6 +29,10 @@ public static class ServiceCollectionExtensions
 
         services.AddScoped<RightsHelper>();
         services.AddScoped<IAuthenticationService, AuthenticationService>();
+        services.AddScoped<IWorkItemService, WorkItemService>();
+        services.AddScoped<IButtonService, ButtonService>();
+        services.AddScoped<ITrackingRecordService, TrackingRecordService>();
+        services.AddScoped<ISignatureService, SignatureService>();
 
         return services;
     }
