@@ -45,6 +45,10 @@ public static class ServiceCollectionExtensions
         services.AddScoped<IQueueService, QueueService>();
         services.AddScoped<IRightsService, RightsService>();
         services.AddScoped<IConnectionService, ConnectionService>();
+        services.AddScoped<IWorkItemService, WorkItemService>();
+        services.AddScoped<IButtonService, ButtonService>();
+        services.AddScoped<ITrackingRecordService, TrackingRecordService>();
+        services.AddScoped<ISignatureService, SignatureService>();
 
         return services;
     }
