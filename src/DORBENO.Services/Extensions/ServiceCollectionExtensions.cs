@@ -29,6 +29,8 @@ public static class ServiceCollectionExtensions
 
         services.AddScoped<RightsHelper>();
         services.AddScoped<IAuthenticationService, AuthenticationService>();
+        services.AddScoped<IDocumentService, DocumentService>();
+        services.AddScoped<IDocumentTemplateService, DocumentTemplateService>();
 
         return services;
     }
