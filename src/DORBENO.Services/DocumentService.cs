@@ -52,6 +52,7 @@ public class DocumentService(DorbenoDbContext context, RightsHelper rightsHelper
             throw new ArgumentException($"A field does not belong to the template of document {request.DocumentId}.");
         }
 
+        document.UpdatedAt = DateTime.UtcNow;
         await context.SaveChangesAsync();
     }
 
@@ -95,7 +96,8 @@ public class DocumentService(DorbenoDbContext context, RightsHelper rightsHelper
             Name = request.DocumentName ?? string.Empty,
             Content = request.Content,
             CreatedBy = userName,
-            CreatedAt = now
+            CreatedAt = now,
+            UpdatedAt = now
         };
         if (!await SetFieldValuesAsync(document, request.FieldValues))
         {
@@ -185,7 +187,6 @@ public class DocumentService(DorbenoDbContext context, RightsHelper rightsHelper
             value.Value = field.Value;
         }
 
-        document.UpdatedAt = DateTime.UtcNow;
         return true;
     }
 
