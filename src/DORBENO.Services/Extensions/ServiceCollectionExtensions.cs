@@ -49,6 +49,8 @@ public static class ServiceCollectionExtensions
         services.AddScoped<IButtonService, ButtonService>();
         services.AddScoped<ITrackingRecordService, TrackingRecordService>();
         services.AddScoped<ISignatureService, SignatureService>();
+        services.AddScoped<IDocumentService, DocumentService>();
+        services.AddScoped<IDocumentTemplateService, DocumentTemplateService>();
 
         return services;
     }
