@@ -72,7 +72,7 @@ public class DocumentService(DorbenoDbContext context, RightsHelper rightsHelper
             document.UpdatedAt = DateTime.UtcNow;
         }
 
-        Track(document.WorkItemId, userName, "DocumentDeleted", document.Name);
+        context.AddTrackingRecord(document.WorkItemId, userName, "DocumentDeleted", document.Name);
         await context.SaveChangesAsync();
         logger.LogInformation("User {UserName} deleted document {DocumentId} (permanently: {Permanently})", userName, documentId, permanently);
         return Response<string>.Ok($"Document {documentId} deleted.");
@@ -105,7 +105,7 @@ public class DocumentService(DorbenoDbContext context, RightsHelper rightsHelper
         }
 
         context.Documents.Add(document);
-        Track(document.WorkItemId, userName, "DocumentAdded", document.Name);
+        context.AddTrackingRecord(document.WorkItemId, userName, "DocumentAdded", document.Name);
         await context.SaveChangesAsync();
         logger.LogInformation("User {UserName} added document {DocumentId} to work item {WorkItemId}", userName, document.Id, document.WorkItemId);
         return Response<DocumentDTO>.Ok(ToDto(document));
@@ -189,12 +189,6 @@ public class DocumentService(DorbenoDbContext context, RightsHelper rightsHelper
 
         return true;
     }
-
-    private void Track(int workItemId, string userName, string action, string details) =>
-        context.TrackingRecords.Add(new TrackingRecord
-        {
-            WorkItemId = workItemId, UserName = userName, Action = action, Details = details, CreatedAt = DateTime.UtcNow
-        });
 
     private static DocumentDTO ToDto(Document document, bool withContent = true)
     {

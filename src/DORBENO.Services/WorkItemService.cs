@@ -16,7 +16,11 @@ namespace DORBENO.Services;
 /// <summary>
 /// Lists, creates, moves, locks, renames and deletes work items.
 /// </summary>
-public class WorkItemService(DorbenoDbContext context, RightsHelper rightsHelper, ILogger<WorkItemService> logger) : IWorkItemService
+public class WorkItemService(
+    DorbenoDbContext context,
+    RightsHelper rightsHelper,
+    INotificationService notificationService,
+    ILogger<WorkItemService> logger) : IWorkItemService
 {
     /// <inheritdoc />
     public async Task<CodeResponse<List<WorkItemListItemDTO>>> ListWorkItems(WorkItemByQueueRequest request)
@@ -73,6 +77,8 @@ public class WorkItemService(DorbenoDbContext context, RightsHelper rightsHelper
             return CodeResponse<WorkItemListItemDTO>.Fail(ResponseCode.Unauthorized, $"No Create right on process {source.ProcessId}.");
 
         var copy = await AddWorkItemAsync(source.Name, source.ProcessId, source.QueueId, userName, "Cloned", $"Copy of work item {source.Id}");
+        await CopyDocumentsAsync(source.Id, copy.Id);
+        await context.SaveChangesAsync();
         logger.LogInformation("Work item {WorkItemId} cloned to {CopyId} by {UserName}", source.Id, copy.Id, userName);
         return CodeResponse<WorkItemListItemDTO>.Ok(copy.Adapt<WorkItemListItemDTO>());
     }
@@ -166,9 +172,31 @@ public class WorkItemService(DorbenoDbContext context, RightsHelper rightsHelper
         // The rows that belong to a work item go with it.
         await context.TrackingRecords.Where(r => ids.Contains(r.WorkItemId)).ExecuteDeleteAsync(ct);
         await context.Signatures.Where(s => ids.Contains(s.WorkItemId)).ExecuteDeleteAsync(ct);
+        // Field values go with their documents (cascading foreign key).
+        await context.Documents.Where(d => ids.Contains(d.WorkItemId)).ExecuteDeleteAsync(ct);
+        await notificationService.DeleteWorkItemNotificationsAsync(ids);
         await context.WorkItems.Where(w => ids.Contains(w.Id)).ExecuteDeleteAsync(ct);
         await transaction.CommitAsync(ct);
         return Response<string>.Ok($"Deleted work items: {string.Join(",", ids)}.");
+    }
+
+    /// <summary>
+    /// Adds copies of the source work item's documents that are not deleted, with their field values,
+    /// to the (already saved) target work item; the caller saves them.
+    /// </summary>
+    private async Task CopyDocumentsAsync(int sourceWorkItemId, int targetWorkItemId)
+    {
+        var documents = await context.Documents.AsNoTracking().Include(d => d.FieldValues)
+            .Where(d => d.WorkItemId == sourceWorkItemId && !d.IsDeleted).ToListAsync();
+        foreach (var document in documents)
+        {
+            // Untracked copies with their keys cleared are inserted as new rows.
+            document.Id = 0;
+            document.WorkItemId = targetWorkItemId;
+            document.FieldValues.ForEach(v => v.Id = v.DocumentId = 0);
+        }
+
+        context.Documents.AddRange(documents);
     }
 
     private static bool IsLockedByOther(WorkItem workItem, string userName) =>

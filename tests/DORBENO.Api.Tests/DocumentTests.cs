@@ -149,4 +149,21 @@ public class DocumentTests(TestHost host) : IClassFixture<TestHost>
         Assert.Equal(HttpStatusCode.Conflict, (await client.PutAsJsonAsync("/api/Document/update-doc-fields", fields)).StatusCode);
         Assert.Equal(HttpStatusCode.Conflict, (await client.DeleteAsync($"/api/Document?documentId={locked.DocumentId}&permanently=true")).StatusCode);
     }
+
+    [Fact]
+    public async Task WorkItems_CloneCopiesDocumentsAndDeleteRemovesThem()
+    {
+        var seeded = Seed([.. All, ATRightAllowRight.Create]);
+        var admin = await host.SignInAsync();
+
+        var copyId = (await Json(admin.PostAsJsonAsync("/api/WorkItem/clone", new { workItemReferenceId = seeded.WorkItemId }))).GetProperty("id").GetInt32();
+        var copied = await Json(admin.GetAsync($"/api/Document/list?workItemReferenceId={copyId}&includingDocumentContent=true"));
+        var document = Assert.Single(copied.GetProperty("responseModel").EnumerateArray());
+        Assert.Equal("scan", document.GetProperty("name").GetString());
+        Assert.Equal("10", Assert.Single(document.GetProperty("fieldValues").EnumerateArray()).GetProperty("value").GetString());
+
+        await Json(admin.PostAsJsonAsync("/api/WorkItem/delete", new[] { seeded.WorkItemId, copyId }));
+        Assert.Equal(0, host.Db(db => db.Documents.Count(d => d.WorkItemId == seeded.WorkItemId || d.WorkItemId == copyId)));
+        Assert.Equal(0, host.Db(db => db.DocumentFieldValues.Count(v => v.DocumentId == seeded.DocumentId)));
+    }
 }

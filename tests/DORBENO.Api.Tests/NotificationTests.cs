@@ -110,4 +110,16 @@ public class NotificationTests(TestHost host) : IClassFixture<TestHost>
         var connection = await admin.GetFromJsonAsync<JsonElement>("/api/Notification/test-connection");
         Assert.Equal(TestHost.AdminEmail, connection.GetProperty("user").GetString());
     }
+
+    [Fact]
+    public async Task DeletingWorkItems_RemovesTheirNotifications()
+    {
+        var (admin, user) = await SignInBothAsync();
+        var workItem = host.Db(db => db.WorkItems.Add(new() { Name = "WI", CreatedBy = TestHost.AdminEmail }).Entity);
+        var id = await CreateAsync(admin, "About to go", workItem.Id);
+
+        Assert.Equal(HttpStatusCode.OK, (await admin.PostAsJsonAsync("/api/WorkItem/delete", new[] { workItem.Id })).StatusCode);
+
+        Assert.Equal(HttpStatusCode.NotFound, (await user.GetAsync($"/api/Notification/{id}")).StatusCode);
+    }
 }
