@@ -149,8 +149,6 @@ public class WorkItemService(
         var workItem = await context.WorkItems.FindAsync(workItemReferenceId);
         if (workItem == null)
             return CodeResponse<WorkItemListItemDTO>.Fail(ResponseCode.NotFound, $"Work item {workItemReferenceId} not found.");
-        if (string.IsNullOrWhiteSpace(newName))
-            return CodeResponse<WorkItemListItemDTO>.Fail(ResponseCode.BadRequest, "The new name is empty.");
 
         // The caller is not passed in: the record names the lock holder, if any.
         context.AddTrackingRecord(workItem.Id, workItem.LockedBy ?? string.Empty, "Renamed", $"{workItem.Name} to {newName}");
