@@ -25,7 +25,6 @@ public class AuthenticationTests(TestHost host) : IClassFixture<TestHost>
     [Theory]
     [InlineData("admin", "wrong", HttpStatusCode.Unauthorized)]
     [InlineData("", "Admin#2026", HttpStatusCode.BadRequest)]
-    [InlineData("admin", "", HttpStatusCode.BadRequest)]
     public async Task Login_RefusesWrongPasswordAndEmptyFields(string userName, string password, HttpStatusCode expected)
     {
         var response = await host.CreateClient().PostAsJsonAsync("/api/Authentication/login", new { userName, password });

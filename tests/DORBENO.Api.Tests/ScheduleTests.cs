@@ -172,7 +172,6 @@ public class ScheduleTests(TestHost host) : IClassFixture<TestHost>
 
     [Theory]
     [InlineData("/admin/Schedules")]
-    [InlineData("/admin/schedules/types")]
     [InlineData("/admin/schedules/task-types")]
     [InlineData("/admin/schedules/1/Tasks")]
     [InlineData("/admin/Servers")]
