@@ -87,7 +87,15 @@ public class DocumentService(DorbenoDbContext context, RightsHelper rightsHelper
             return Response<DocumentDTO>.Fail(HttpStatusCode.BadRequest, "Work item or document template not found.");
         }
 
-        await CheckWorkItemAsync(userName, request.WorkItemReferenceId, ATRightAllowRight.Edit);
+        try
+        {
+            await CheckWorkItemAsync(userName, request.WorkItemReferenceId, ATRightAllowRight.Edit);
+        }
+        catch (InvalidOperationException ex)
+        {
+            return Response<DocumentDTO>.Fail(HttpStatusCode.Conflict, ex.Message);
+        }
+
         var now = DateTime.UtcNow;
         var document = new Document
         {
@@ -128,11 +136,21 @@ public class DocumentService(DorbenoDbContext context, RightsHelper rightsHelper
     }
 
     /// <summary>
-    /// Applies a change to a document the user may edit; an unknown document gives NotFound.
+    /// Applies a change to a document the user may edit; an unknown document gives NotFound and a
+    /// lock held by another user Conflict.
     /// </summary>
     private async Task<Response<DocumentDTO>> ChangeDocumentAsync(string userName, int documentId, Action<Document> change)
     {
-        var document = await FindDocumentAsync(userName, documentId, ATRightAllowRight.Edit);
+        Document? document;
+        try
+        {
+            document = await FindDocumentAsync(userName, documentId, ATRightAllowRight.Edit);
+        }
+        catch (InvalidOperationException ex)
+        {
+            return Response<DocumentDTO>.Fail(HttpStatusCode.Conflict, ex.Message);
+        }
+
         if (document == null)
         {
             return Response<DocumentDTO>.Fail(HttpStatusCode.NotFound, $"Document {documentId} not found.");

@@ -1,4 +1,3 @@
-using System.Net;
 using DORBENO.Core.DTO;
 using DORBENO.Core.Entities;
 using DORBENO.Core.Exceptions;
@@ -24,23 +23,19 @@ public class DocumentTemplateService(DorbenoDbContext context, ILogger<DocumentT
     /// <inheritdoc />
     public async Task<Response<DocumentTemplateResponseDTO>> GetDocumentTemplateDataById(GetDocumentTemplateRequest request)
     {
-        var template = await LoadAsync(request.TemplateId);
-        return template == null
-            ? Response<DocumentTemplateResponseDTO>.Fail(HttpStatusCode.NotFound, $"Document template {request.TemplateId} not found.")
-            : Response<DocumentTemplateResponseDTO>.Ok(template.Adapt<DocumentTemplateResponseDTO>());
+        var template = await LoadAsync(request.TemplateId) ?? throw new NotFoundException($"Document template {request.TemplateId} not found.");
+        return Response<DocumentTemplateResponseDTO>.Ok(template.Adapt<DocumentTemplateResponseDTO>());
     }
 
     /// <inheritdoc />
     public async Task<Response<DocumentTemplateFieldListResponseDTO>> GetDocumentTemplateFieldsById(GetDocumentTemplateRequest request)
     {
-        var template = await LoadAsync(request.TemplateId);
-        return template == null
-            ? Response<DocumentTemplateFieldListResponseDTO>.Fail(HttpStatusCode.NotFound, $"Document template {request.TemplateId} not found.")
-            : Response<DocumentTemplateFieldListResponseDTO>.Ok(new DocumentTemplateFieldListResponseDTO
-            {
-                DocumentTemplateId = template.Id,
-                Fields = template.Fields.Adapt<List<DocumentTemplateFieldResponseDTO>>()
-            });
+        var template = await LoadAsync(request.TemplateId) ?? throw new NotFoundException($"Document template {request.TemplateId} not found.");
+        return Response<DocumentTemplateFieldListResponseDTO>.Ok(new DocumentTemplateFieldListResponseDTO
+        {
+            DocumentTemplateId = template.Id,
+            Fields = template.Fields.Adapt<List<DocumentTemplateFieldResponseDTO>>()
+        });
     }
 
     /// <inheritdoc />

@@ -150,8 +150,6 @@ public class WorkItemService(
         if (workItem == null)
             return CodeResponse<WorkItemListItemDTO>.Fail(ResponseCode.NotFound, $"Work item {workItemReferenceId} not found.");
 
-        // The caller is not passed in: the record names the lock holder, if any.
-        context.AddTrackingRecord(workItem.Id, workItem.LockedBy ?? string.Empty, "Renamed", $"{workItem.Name} to {newName}");
         workItem.Name = newName;
         await context.SaveChangesAsync();
         return CodeResponse<WorkItemListItemDTO>.Ok(workItem.Adapt<WorkItemListItemDTO>());

@@ -60,9 +60,7 @@ public class DocumentTests(TestHost host) : IClassFixture<TestHost>
         Assert.Equal(["Signed on", "Party"], changed.GetProperty("responseModel").GetProperty("fields").EnumerateArray().Select(f => f.GetProperty("name").GetString()));
         Assert.Equal("Renamed", (await Json(admin.GetAsync($"/api/DocumentTemplate/{id}"))).GetProperty("responseModel").GetProperty("name").GetString());
 
-        var unknown = await Json(admin.GetAsync("/api/DocumentTemplate/99999"));
-        Assert.Equal(404, unknown.GetProperty("code").GetInt32());
-        Assert.False(unknown.GetProperty("success").GetBoolean());
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync("/api/DocumentTemplate/99999")).StatusCode);
     }
 
     [Fact]
@@ -148,6 +146,7 @@ public class DocumentTests(TestHost host) : IClassFixture<TestHost>
         var fields = new { locked.DocumentId, fields = new[] { new { documentTemplateFieldId = locked.FieldId, value = "1" } } };
         Assert.Equal(HttpStatusCode.Conflict, (await client.PutAsJsonAsync("/api/Document/update-doc-fields", fields)).StatusCode);
         Assert.Equal(HttpStatusCode.Conflict, (await client.DeleteAsync($"/api/Document?documentId={locked.DocumentId}&permanently=true")).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.PatchAsJsonAsync("/api/Document/rename", new { locked.DocumentId, name = "x" })).StatusCode);
     }
 
     [Fact]

@@ -158,6 +158,7 @@ public class ScheduleTests(TestHost host) : IClassFixture<TestHost>
 
         Assert.Equal(HttpStatusCode.OK, (await client.PostAsJsonAsync("/admin/Servers", server)).StatusCode);
         Assert.Equal(HttpStatusCode.Conflict, (await client.PostAsJsonAsync("/admin/Servers", server)).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await client.PostAsJsonAsync("/admin/Servers", new { hostName = " " })).StatusCode);
         var list = await client.GetFromJsonAsync<JsonElement>("/admin/Servers");
         Assert.Contains(list.GetProperty("responseModel").EnumerateArray(), s => s.GetProperty("hostName").GetString() == "srv-01");
         Assert.Equal(HttpStatusCode.OK, (await client.PutAsJsonAsync("/admin/Servers/srv-01", new { description = "Idle", isActive = false })).StatusCode);

@@ -79,7 +79,7 @@ public class WorkItemTests(TestHost host) : IClassFixture<TestHost>
         async Task<string[]> Actions(int workItemId) => (await Json(await client.GetAsync($"/api/TrackingRecord/{workItemId}")))
             .EnumerateArray().Select(r => r.GetProperty("action").GetString()!).ToArray();
         Assert.Equal(["Created"], await Actions(id));
-        Assert.Equal(["Cloned", "Forwarded", "Renamed", "Signed"], await Actions(copyId));
+        Assert.Equal(["Cloned", "Forwarded", "Signed"], await Actions(copyId));
     }
 
     [Fact]

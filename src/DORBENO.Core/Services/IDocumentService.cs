@@ -6,7 +6,8 @@ namespace DORBENO.Core.Services;
 
 /// <summary>
 /// Reads and changes the documents of work items. Changes need <c>Edit</c> (delete <c>Delete</c>) on
-/// the work item's queue and are refused while another user holds the work item's lock.
+/// the work item's queue and are refused while another user holds the work item's lock: rename,
+/// content update and add answer <c>Conflict</c>, the others throw <see cref="InvalidOperationException"/>.
 /// </summary>
 public interface IDocumentService
 {

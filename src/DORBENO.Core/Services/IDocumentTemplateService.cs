@@ -15,12 +15,12 @@ public interface IDocumentTemplateService
     Task<Response<IReadOnlyCollection<DocumentTemplateListItemResponseDTO>>> ListDocumentTemplates(BaseRequest request);
 
     /// <summary>
-    /// Gets a template with its fields; an unknown id gives <c>NotFound</c>.
+    /// Gets a template with its fields; an unknown id throws <see cref="Exceptions.NotFoundException"/>.
     /// </summary>
     Task<Response<DocumentTemplateResponseDTO>> GetDocumentTemplateDataById(GetDocumentTemplateRequest request);
 
     /// <summary>
-    /// Gets the fields of a template; an unknown id gives <c>NotFound</c>.
+    /// Gets the fields of a template; an unknown id throws <see cref="Exceptions.NotFoundException"/>.
     /// </summary>
     Task<Response<DocumentTemplateFieldListResponseDTO>> GetDocumentTemplateFieldsById(GetDocumentTemplateRequest request);
 

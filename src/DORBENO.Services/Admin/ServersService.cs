@@ -29,6 +29,8 @@ public class ServersService(DorbenoDbContext context, ILogger<ServersService> lo
     /// <inheritdoc />
     public async Task<Response<ServerDetailsDTO>> CreateServerAsync(CreateServerRequestDTO request)
     {
+        if (string.IsNullOrWhiteSpace(request.HostName))
+            return Response<ServerDetailsDTO>.Fail(HttpStatusCode.BadRequest, "Invalid host name.");
         if (await context.Servers.AnyAsync(s => s.HostName == request.HostName))
             return Response<ServerDetailsDTO>.Fail(HttpStatusCode.Conflict, $"Server {request.HostName} already exists.");
 

@@ -19,7 +19,7 @@ public interface IServersService
     Task<Response<ServerDetailsDTO>> GetServerDetailsAsync(string hostName);
 
     /// <summary>
-    /// Adds a server; <c>Conflict</c> when the host name exists.
+    /// Adds a server; <c>BadRequest</c> for an empty or blank host name, <c>Conflict</c> when it exists.
     /// </summary>
     Task<Response<ServerDetailsDTO>> CreateServerAsync(CreateServerRequestDTO request);
 
