@@ -57,6 +57,8 @@ public class ReportTests(TestHost host) : IClassFixture<TestHost>
         Assert.Equal(["Name", "Order"], result.GetProperty("columns").EnumerateArray().Select(c => c.GetString()));
         Assert.Equal("[[\"Inbox\",1],[\"Approval\",2]]", result.GetProperty("rows").GetRawText());
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/admin/Reports/99999/run")).StatusCode);
+        var broken = await CreateAsync(client, "Broken", "SELECT * FROM NoSuchTable");
+        Assert.Equal(HttpStatusCode.InternalServerError, (await client.GetAsync($"/admin/Reports/{broken}/run")).StatusCode);
     }
 
     [Fact]

@@ -95,8 +95,8 @@ namespace DORBENO.Api.Controllers
         public async Task<IActionResult> GetDocumentContent(
             [FromRoute] int documentId)
         {
-            // Unlike the list endpoint, a NotFoundException here reaches the general catch and
-            // becomes a logged 400, not a 404.
+            // Unlike the list endpoint, a NotFoundException here is rethrown, so the exception
+            // middleware answers it with the declared 404.
             try
             {
                 var userName = JwtTokenHelper.GetUserName(HttpContext, this.logger, out var authResult);
@@ -112,6 +112,10 @@ namespace DORBENO.Api.Controllers
             catch (InvalidOperationException ex)
             {
                 return Conflict(new { type = ex.Message });
+            }
+            catch (NotFoundException)
+            {
+                throw;
             }
             catch (Exception ex)
             {

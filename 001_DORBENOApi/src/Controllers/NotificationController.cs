@@ -255,8 +255,7 @@ namespace DORBENO.Api.Controllers
                 return StatusCode(500, new
                 {
                     Success = false,
-                    Error = ex.Message,
-                    StackTrace = ex.StackTrace,
+                    Error = "An error occurred while creating the test notification",
                     Timestamp = DateTime.UtcNow
                 });
             }
