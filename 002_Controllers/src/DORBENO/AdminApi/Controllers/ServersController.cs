@@ -168,9 +168,9 @@ namespace DORBENO.AdminApi.Controllers
                 // delete.
                 var server = await _serversService.GetServerDetailsAsync(hostName);
 
-                // The test is on ResponseModel, so a lookup that returns a response with no model
-                // counts as not found.
-                if (server.ResponseModel == null)
+                // Like GetServerDetails, a null response counts as not found, and so does a
+                // response with no model.
+                if (server?.ResponseModel == null)
                 {
                     return NotFound($"Server with host name {hostName} not found.");
                 }
