@@ -39,12 +39,12 @@ public class DocumentTemplateService(DorbenoDbContext context, ILogger<DocumentT
     }
 
     /// <inheritdoc />
-    public async Task<Response<List<DocumentTemplateLitimResponseDTO>>> GetLimitDocumentTemplatesDataById(GetDocumentLimitTemplatesRequest request)
+    public async Task<Response<List<DocumentTemplateLimitResponseDTO>>> GetLimitDocumentTemplatesDataById(GetDocumentLimitTemplatesRequest request)
     {
         var rows = await context.ProcessDocumentTemplateRights
             .Where(r => r.ProcessGuid == request.ProcessId && r.GroupGuid == request.GroupId).ToListAsync();
         var templates = await context.DocumentTemplates.OrderBy(t => t.Name).ToListAsync();
-        return Response<List<DocumentTemplateLitimResponseDTO>>.Ok(templates.Select(t => new DocumentTemplateLitimResponseDTO
+        return Response<List<DocumentTemplateLimitResponseDTO>>.Ok(templates.Select(t => new DocumentTemplateLimitResponseDTO
         {
             DocumentTemplateId = t.Id,
             Name = t.Name,

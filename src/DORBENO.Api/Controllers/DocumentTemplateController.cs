@@ -158,7 +158,7 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Retrieves a limit document templates and available buttons by processId and groupId.")]
         [HttpGet("limitTemplate")]
         [Authorize(Roles = "PDAdminGroup")]
-        [ProducesResponseType(typeof(Response<List<DocumentTemplateLitimResponseDTO>>), 200)]
+        [ProducesResponseType(typeof(Response<List<DocumentTemplateLimitResponseDTO>>), 200)]
         [ProducesResponseType(401)]
         [ProducesResponseType(404)]
         [ProducesResponseType(500)]

@@ -71,9 +71,9 @@ public class ProcessController(IProcessService processService,
             return actionResult!;
         }
 
-        var ownerDescription = await processService.ListProcessesPermissions(new (userName, processId));
+        var permissions = await processService.ListProcessesPermissions(new (userName, processId));
 
-        return Ok(ownerDescription);
+        return Ok(permissions);
     }
 
     /// <summary>

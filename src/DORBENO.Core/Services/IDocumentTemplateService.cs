@@ -27,7 +27,7 @@ public interface IDocumentTemplateService
     /// <summary>
     /// Lists every template with whether the group may use it in the process and whether it is the default.
     /// </summary>
-    Task<Response<List<DocumentTemplateLitimResponseDTO>>> GetLimitDocumentTemplatesDataById(GetDocumentLimitTemplatesRequest request);
+    Task<Response<List<DocumentTemplateLimitResponseDTO>>> GetLimitDocumentTemplatesDataById(GetDocumentLimitTemplatesRequest request);
 
     /// <summary>
     /// Creates a template with its fields and returns its id.

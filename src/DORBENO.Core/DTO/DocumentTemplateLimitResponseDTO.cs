@@ -3,7 +3,7 @@ namespace DORBENO.Core.DTO;
 /// <summary>
 /// A document template with whether a group may use it in a process and whether it is the default.
 /// </summary>
-public class DocumentTemplateLitimResponseDTO
+public class DocumentTemplateLimitResponseDTO
 {
     public int DocumentTemplateId { get; set; }
 
