@@ -42,7 +42,7 @@ public class SchedulesController : ControllerBase
         var response = await _iSchedulesService.GetScheduleDetailsAsync(route.ScheduleId);
         // The service signals a missing schedule through Code rather than null. Any other code,
         // including failures, is returned with 200 and the body.
-        return (int)response.Code == 404 ? NotFound(response) : Ok(response);
+        return response.Code == System.Net.HttpStatusCode.NotFound ? NotFound(response) : Ok(response);
     }
 
     // POST /schedules
@@ -77,7 +77,7 @@ public class SchedulesController : ControllerBase
         var response = await _iSchedulesService.UpdateScheduleAsync(route.ScheduleId, request);
         // Uses the same Code-based rule as GetSchedule: only 404 maps to NotFound, and everything
         // else is returned as 200.
-        return (int)response.Code == 404 ? NotFound(response) : Ok(response);
+        return response.Code == System.Net.HttpStatusCode.NotFound ? NotFound(response) : Ok(response);
     }
 
     // DELETE /schedules/{scheduleId}

@@ -166,9 +166,7 @@ namespace DORBENO.Api.Controllers
                     userName
                 );
 
-                var viewModel = ResponseMapper<DORBENO.Core.DTO.WorkItemListItemDTO>.MapServiceResponse(response);
-
-                return viewModel;
+                return ResponseMapper<DORBENO.Core.DTO.WorkItemListItemDTO>.MapServiceResponse(response);
             }
             catch (Exception ex)
             {
@@ -209,9 +207,7 @@ namespace DORBENO.Api.Controllers
                     userName
                 );
 
-                var viewModel = ResponseMapper<DORBENO.Core.DTO.WorkItemListItemDTO>.MapServiceResponse(response);
-
-                return viewModel;
+                return ResponseMapper<DORBENO.Core.DTO.WorkItemListItemDTO>.MapServiceResponse(response);
             }
             catch (Exception ex)
             {
