@@ -28,9 +28,9 @@ public class ReportsController : ControllerBase
 
     [HttpGet]
     [SwaggerOperation(Summary = "Gets all reports", Description = "Returns all available reports.")]
-    [ProducesResponseType(typeof(List<ReportDetailsDTO>), 200)]
-    [ProducesResponseType(401)]
-    [ProducesResponseType(500)]
+    [ProducesResponseType(typeof(List<ReportDetailsDTO>), StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+    [ProducesResponseType(StatusCodes.Status500InternalServerError)]
     public async Task<IActionResult> GetReports()
     {
         // Only this action catches exceptions itself. The other actions let failures propagate to
@@ -43,14 +43,14 @@ public class ReportsController : ControllerBase
         catch (Exception ex)
         {
             _iLogger.LogError(ex, "Error while fetching reports");
-            return StatusCode(500, new { message = "Error fetching reports", error = ex.Message });
+            return StatusCode(StatusCodes.Status500InternalServerError, new { message = "Error fetching reports", error = ex.Message });
         }
     }
 
     [HttpGet("{reportId:int}/details")]
     [SwaggerOperation(Summary = "Get report details", Description = "Fetches details of a specific report.")]
-    [ProducesResponseType(typeof(ReportDetailsDTO), 200)]
-    [ProducesResponseType(404)]
+    [ProducesResponseType(typeof(ReportDetailsDTO), StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status404NotFound)]
     public async Task<IActionResult> GetReportDetails(int reportId)
     {
         // The int route constraint already sends non-numeric ids to 404. This check turns zero and
@@ -68,7 +68,7 @@ public class ReportsController : ControllerBase
 
     [HttpGet("{reportId:int}/run")]
     [SwaggerOperation(Summary = "Run a report", Description = "Executes the SQL for the report and returns results.")]
-    [ProducesResponseType(typeof(RunReportResultDTO), 200)]
+    [ProducesResponseType(typeof(RunReportResultDTO), StatusCodes.Status200OK)]
     public async Task<IActionResult> GetReportResult(int reportId)
     {
         if (reportId <= 0) return BadRequest("Invalid report ID.");
@@ -89,7 +89,7 @@ public class ReportsController : ControllerBase
     /// </summary>
     [HttpPatch("{reportId:int}/make-active")]
     [SwaggerOperation(Summary = "Makes a report active", Description = "Makes a report the active home page report and de-actives all other reports.")]
-    [ProducesResponseType(typeof(MakeActiveReportResponseDTO), 200)]
+    [ProducesResponseType(typeof(MakeActiveReportResponseDTO), StatusCodes.Status200OK)]
     public async Task<IActionResult> SetReportStatus(int reportId)
     {
         if (reportId <= 0) return BadRequest("Invalid report ID.");
@@ -104,8 +104,8 @@ public class ReportsController : ControllerBase
     /// </summary>
     [HttpPost]
     [SwaggerOperation(Summary = "Creates a new report")]
-    [ProducesResponseType(typeof(CodeResponse<ReportDetailsDTO>), 200)]
-    [ProducesResponseType(400)]
+    [ProducesResponseType(typeof(CodeResponse<ReportDetailsDTO>), StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status400BadRequest)]
     public async Task<IActionResult> Create([FromBody] CreateReportRequestDTO request)
     {
         var response = await _iReportsService.CreateReportAsync(request);
@@ -117,7 +117,7 @@ public class ReportsController : ControllerBase
         Summary = "Update report",
         Description = "Updates a report’s name, description and SQL."
     )]
-    [ProducesResponseType(typeof(ReportDetailsDTO), 200)]
+    [ProducesResponseType(typeof(ReportDetailsDTO), StatusCodes.Status200OK)]
     public async Task<IActionResult> UpdateReport(int reportId, [FromBody] UpdateReportRequestDTO request)
     {
         if (reportId <= 0) return BadRequest("Invalid report ID.");
@@ -130,7 +130,7 @@ public class ReportsController : ControllerBase
     [SwaggerOperation(
         Summary = "Delete report"
     )]
-    [ProducesResponseType(204)]
+    [ProducesResponseType(StatusCodes.Status204NoContent)]
     public async Task<IActionResult> DeleteReport(int reportId)
     {
         if (reportId <= 0) return BadRequest("Invalid report ID.");

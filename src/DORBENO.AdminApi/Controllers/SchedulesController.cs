@@ -25,7 +25,7 @@ public class SchedulesController : ControllerBase
     // GET /schedules
     [HttpGet]
     [SwaggerOperation(Summary = "List schedules", Description = "Returns all schedules.")]
-    [ProducesResponseType(typeof(CodeResponse<List<ScheduleListItemDTO>>), 200)]
+    [ProducesResponseType(typeof(CodeResponse<List<ScheduleListItemDTO>>), StatusCodes.Status200OK)]
     public async Task<IActionResult> GetAllSchedules()
     {
         var response = await _iSchedulesService.GetSchedulesAsync();
@@ -35,8 +35,8 @@ public class SchedulesController : ControllerBase
     // GET /schedules/{scheduleId}
     [HttpGet("{scheduleId:int}")]
     [SwaggerOperation(Summary = "Get schedule details", Description = "Returns details about a single schedule.")]
-    [ProducesResponseType(typeof(CodeResponse<ScheduleDetailsDTO>), 200)]
-    [ProducesResponseType(404)]
+    [ProducesResponseType(typeof(CodeResponse<ScheduleDetailsDTO>), StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status404NotFound)]
     public async Task<IActionResult> GetSchedule([FromRoute] ScheduleRouteDTO route)
     {
         var response = await _iSchedulesService.GetScheduleDetailsAsync(route.ScheduleId);
@@ -48,8 +48,8 @@ public class SchedulesController : ControllerBase
     // POST /schedules
     [HttpPost]
     [SwaggerOperation(Summary = "Create schedule", Description = "Creates a new schedule.")]
-    [ProducesResponseType(typeof(CodeResponse<ScheduleDetailsDTO>), 200)]
-    [ProducesResponseType(400)]
+    [ProducesResponseType(typeof(CodeResponse<ScheduleDetailsDTO>), StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status400BadRequest)]
     public async Task<IActionResult> CreateSchedule([FromBody] ScheduleCreateRequestDTO request)
     {
         // ApiController normally answers invalid model state with 400 before this point. This
@@ -64,9 +64,9 @@ public class SchedulesController : ControllerBase
     // PUT /schedules/{scheduleId}
     [HttpPut("{scheduleId:int}")]
     [SwaggerOperation(Summary = "Update schedule", Description = "Updates an existing schedule.")]
-    [ProducesResponseType(typeof(CodeResponse<ScheduleDetailsDTO>), 200)]
-    [ProducesResponseType(400)]
-    [ProducesResponseType(404)]
+    [ProducesResponseType(typeof(CodeResponse<ScheduleDetailsDTO>), StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status400BadRequest)]
+    [ProducesResponseType(StatusCodes.Status404NotFound)]
     public async Task<IActionResult> UpdateSchedule(
         [FromRoute] ScheduleRouteDTO route,
         [FromBody] ScheduleUpdateRequestDTO request)
@@ -83,8 +83,8 @@ public class SchedulesController : ControllerBase
     // DELETE /schedules/{scheduleId}
     [HttpDelete("{scheduleId:int}")]
     [SwaggerOperation(Summary = "Delete schedule", Description = "Deletes a schedule by ID.")]
-    [ProducesResponseType(204)]
-    [ProducesResponseType(404)]
+    [ProducesResponseType(StatusCodes.Status204NoContent)]
+    [ProducesResponseType(StatusCodes.Status404NotFound)]
     public async Task<IActionResult> DeleteSchedule([FromRoute] ScheduleRouteDTO route)
     {
         var success = await _iSchedulesService.DeleteScheduleAsync(route.ScheduleId);
@@ -97,8 +97,8 @@ public class SchedulesController : ControllerBase
     /// </summary>
     [HttpPatch("{scheduleId:int}/status")]
     [SwaggerOperation(Summary = "Update schedule status/enabled", Description = "Updates an existing schedule's status.")]
-    [ProducesResponseType(200)]
-    [ProducesResponseType(404)]
+    [ProducesResponseType(StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status404NotFound)]
     public async Task<IActionResult> UpdateScheduleStatus([FromRoute] ScheduleRouteDTO route, [FromQuery] ScheduleStatusUpdateQueryDTO query)
     {
         // Enabled and StatusId are bound from the query string, not the body, and are passed to
@@ -112,8 +112,8 @@ public class SchedulesController : ControllerBase
     /// </summary>
     [HttpPost("{scheduleId:int}/run")]
     [SwaggerOperation(Summary = "Run schedule manually", Description = "Triggers a schedule to run.")]
-    [ProducesResponseType(200)]
-    [ProducesResponseType(404)]
+    [ProducesResponseType(StatusCodes.Status200OK)]
+    [ProducesResponseType(StatusCodes.Status404NotFound)]
     public async Task<IActionResult> RunSchedule([FromRoute] ScheduleRouteDTO route)
     {
         // A false result covers both a missing schedule and one that cannot be triggered. Both are

@@ -70,7 +70,7 @@ namespace DORBENO.Api.Controllers
                 _logger.LogError(ex, "An error occurred while retrieving buttons for user {UserName} from queue {QueueId}", userName, queueId);
                 // Exceptions from the service become a 500 here, so the exception middleware never
                 // sees them for this endpoint.
-                return StatusCode(500, new { Error = "An error occurred while retrieving buttons.", Details = ex.Message });
+                return StatusCode(StatusCodes.Status500InternalServerError, new { Error = "An error occurred while retrieving buttons.", Details = ex.Message });
             }
         }
     }

@@ -42,9 +42,9 @@ namespace DORBENO.Api.Controllers
         /// <returns>A list of document fields.</returns>
         [SwaggerOperation(Summary = "Retrieves a list of document fields based on the specified work item reference ID.")]
         [HttpGet("list")]
-        [ProducesResponseType(typeof(Response<List<DocumentListItemDTO>>), 200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
+        [ProducesResponseType(typeof(Response<List<DocumentListItemDTO>>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status409Conflict)]
         public async Task<IActionResult> ListDocumentFields(
             [FromQuery] int workItemReferenceId,
@@ -89,8 +89,8 @@ namespace DORBENO.Api.Controllers
         /// <returns>The document with its content.</returns>
         [SwaggerOperation(Summary = "Retrieves the content of a specific document.")]
         [HttpGet("{documentId:int}")]
-        [ProducesResponseType(typeof(DocumentDTO), 200)]
-        [ProducesResponseType(404)]
+        [ProducesResponseType(typeof(DocumentDTO), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status404NotFound)]
         [ProducesResponseType(StatusCodes.Status409Conflict)]
         public async Task<IActionResult> GetDocumentContent(
             [FromRoute] int documentId)
@@ -132,10 +132,10 @@ namespace DORBENO.Api.Controllers
         /// </remarks>
         [SwaggerOperation(Summary = "Renames a specific document.")]
         [HttpPatch("rename")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(403)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status403Forbidden)]
         [ProducesResponseType(StatusCodes.Status409Conflict)]
         public async Task<IActionResult> UpdateDocumentName([FromBody] RenameDocumentRequest request)
         {
@@ -167,10 +167,10 @@ namespace DORBENO.Api.Controllers
         /// </remarks>
         [SwaggerOperation(Summary = "Updates the content of a specific document.")]
         [HttpPut("update-doc-content")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(403)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status403Forbidden)]
         [ProducesResponseType(StatusCodes.Status409Conflict)]
 
         public async Task<IActionResult> UpdateDocumentContent([FromBody] UpdateDocumentContentRequest request)
@@ -203,10 +203,10 @@ namespace DORBENO.Api.Controllers
         /// </remarks>
         [SwaggerOperation(Summary = "Updates the fields of a specific document.")]
         [HttpPut("update-doc-fields")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(403)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status403Forbidden)]
         [ProducesResponseType(StatusCodes.Status409Conflict)]
         public async Task<IActionResult> UpdateDocumentField([FromBody] UpdateDocumentFieldListRequest request)
         {
@@ -244,11 +244,11 @@ namespace DORBENO.Api.Controllers
         /// </remarks>
         [SwaggerOperation(Summary = "Deletes or marks a document as deleted based on the `permanently` flag.")]
         [HttpDelete]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(403)]
-        [ProducesResponseType(404)]
-        [ProducesResponseType(409)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status403Forbidden)]
+        [ProducesResponseType(StatusCodes.Status404NotFound)]
+        [ProducesResponseType(StatusCodes.Status409Conflict)]
         public async Task<IActionResult> DeleteDocument([FromQuery] int documentId, [FromQuery] bool permanently)
         {
             try
@@ -308,9 +308,9 @@ namespace DORBENO.Api.Controllers
         /// </remarks>
         [SwaggerOperation(Summary = "Adds a new document to the system.")]
         [HttpPost("add-document")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(403)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status403Forbidden)]
         [DisableRequestSizeLimit]
         public async Task<IActionResult> AddDocument([FromBody] AddDocumentRequest documentRequest)
         {

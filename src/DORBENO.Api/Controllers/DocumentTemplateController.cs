@@ -52,8 +52,8 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Retrieves a list of document templates.")]
         [HttpGet("list")]
         [Authorize(Roles = "PDAdminGroup")]
-        [ProducesResponseType(typeof(Response<IReadOnlyCollection<DocumentTemplateListItemResponseDTO>>), 200)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(Response<IReadOnlyCollection<DocumentTemplateListItemResponseDTO>>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> ListDocumentTemplates()
         {
             // None of these actions catch exceptions except the cabinet update, so service
@@ -88,10 +88,10 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Retrieves a document template by its ID.")]
         [HttpGet("{templateId:int}")]
         [Authorize(Roles = "PDAdminGroup")]
-        [ProducesResponseType(typeof(Response<DocumentTemplateResponseDTO>), 200)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(404)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(Response<DocumentTemplateResponseDTO>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status404NotFound)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetTemplateFields([FromRoute] int templateId)
         {
             var userName = JwtTokenHelper.GetUserName(HttpContext, this.logger, out var authResult);
@@ -123,10 +123,10 @@ namespace DORBENO.Api.Controllers
         /// <exception cref="Exception">Thrown when an unexpected error occurs during execution.</exception>
         [SwaggerOperation(Summary = "Retrieves the fields of a document template by its ID.")]
         [HttpGet("{templateId:int}/fields")]
-        [ProducesResponseType(typeof(Response<DocumentTemplateFieldListResponseDTO>), 200)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(404)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(Response<DocumentTemplateFieldListResponseDTO>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status404NotFound)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetDocumentTemplateFieldsById([FromRoute] int templateId)
         {
             var userName = JwtTokenHelper.GetUserName(HttpContext, this.logger, out var authResult);
@@ -158,10 +158,10 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Retrieves a limit document templates and available buttons by processId and groupId.")]
         [HttpGet("limitTemplate")]
         [Authorize(Roles = "PDAdminGroup")]
-        [ProducesResponseType(typeof(Response<List<DocumentTemplateLimitResponseDTO>>), 200)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(404)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(Response<List<DocumentTemplateLimitResponseDTO>>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status404NotFound)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetDocumentTemplateDataById([FromQuery] Guid processId, [FromQuery] Guid groupId)
         {
             // processId and groupId bind from the query; if left out they bind as Guid.Empty and
@@ -197,10 +197,10 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Creates a new document template.")]
         [HttpPost("create")]
         [Authorize(Roles = "PDAdminGroup")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> CreateDocumentTemplate([FromBody] CreateDocumentTemplateRequest request)
         {
             var userName = JwtTokenHelper.GetUserName(HttpContext, this.logger, out var authResult);
@@ -233,9 +233,9 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Updates an existing document cabinet.")]
         [HttpPut("update-cabinet")]
         [Authorize(Roles = "PDAdminGroup")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> UpdateDocumentCabinet([FromBody] UpdateDocumentTemplateRequest request)
         {
             // The user check runs outside the try, so an empty user name gives back authResult
@@ -262,7 +262,7 @@ namespace DORBENO.Api.Controllers
             {
                 this.logger.LogError(ex, "Error updating document cabinet for user {UserName}", userName);
 
-                return StatusCode(500, "Internal server error");
+                return StatusCode(StatusCodes.Status500InternalServerError, "Internal server error");
             }
         }
     }

@@ -28,9 +28,9 @@ namespace DORBENO.Api.Controllers
 
         [HttpGet]
         [SwaggerOperation(Summary = "Retrieves notifications for a specified type.")]
-        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<List<NotificationListViewModel>>), 200)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<List<NotificationListViewModel>>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> ListNotificationsByUser()
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -45,9 +45,9 @@ namespace DORBENO.Api.Controllers
 
         [HttpGet("unreadCount")]
         [SwaggerOperation(Summary = "Retrieves the number of unread notifications.")]
-        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<int>), 200)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<int>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetUnreadCount()
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -60,11 +60,11 @@ namespace DORBENO.Api.Controllers
 
         [HttpGet("{id}")]
         [SwaggerOperation(Summary = "Retrieves a specific notification by ID.")]
-        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<NotificationItemViewModel>), 200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(404)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<NotificationItemViewModel>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status404NotFound)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetNotification(int id)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -85,16 +85,16 @@ namespace DORBENO.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "An error occurred while getting notification details for notification ID {Id} and user {UserName}.", id, userName);
-                return StatusCode(500, "An error occurred while getting notification details");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while getting notification details");
             }
         }
 
         [HttpGet("workitem/{workItemReferenceId}")]
         [SwaggerOperation(Summary = "Retrieves notifications for a specific work item.")]
-        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<List<NotificationListViewModel>>), 200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<List<NotificationListViewModel>>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> ListNotificationsByWorkItem(int workItemReferenceId)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -112,17 +112,17 @@ namespace DORBENO.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "An error occurred while listing notifications for work item {WorkItemReferenceId} and user {UserName}.", workItemReferenceId, userName);
-                return StatusCode(500, "An error occurred while listing notifications");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while listing notifications");
             }
         }
 
 
         [HttpPost("create")]
         [SwaggerOperation(Summary = "Creates a new notification.")]
-        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<NotificationItemViewModel>), 200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(DORBENO.Core.Models.CodeResponse<NotificationItemViewModel>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> CreateNotification([FromBody] CreateNotificationRequest createNotificationRequest)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -145,17 +145,17 @@ namespace DORBENO.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "An error occurred while creating notification for user {UserName}.", userName);
-                return StatusCode(500, "An error occurred while creating the notification");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while creating the notification");
             }
         }
 
         [HttpPut("{id}/read")]
         [SwaggerOperation(Summary = "Marks a notification as read.")]
-        [ProducesResponseType(typeof(DORBENO.Core.Models.Response<string>), 200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(404)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(DORBENO.Core.Models.Response<string>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status404NotFound)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> MarkAsRead(int id)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -173,17 +173,17 @@ namespace DORBENO.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "An error occurred while marking notification {NotificationId} as read for user {UserName}.", id, userName);
-                return StatusCode(500, "An error occurred while marking notification as read");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while marking notification as read");
             }
         }
 
         [HttpDelete("{id}")]
         [SwaggerOperation(Summary = "Deletes a notification.")]
-        [ProducesResponseType(typeof(DORBENO.Core.Models.Response<string>), 200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(404)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(DORBENO.Core.Models.Response<string>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status404NotFound)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> DeleteNotification(int id)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -203,16 +203,16 @@ namespace DORBENO.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "An error occurred while deleting notification {NotificationId} for user {UserName}.", id, userName);
-                return StatusCode(500, "An error occurred while deleting the notification");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while deleting the notification");
             }
         }
 
         [HttpPost("test")]
         [SwaggerOperation(Summary = "Test notification endpoint for debugging.")]
-        [ProducesResponseType(typeof(DORBENO.Core.Models.Response<string>), 200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(typeof(DORBENO.Core.Models.Response<string>), StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> TestNotificationEndpoint([FromBody] TestNotificationRequest request)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -252,7 +252,7 @@ namespace DORBENO.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Test notification failed for user {UserName}: {Error}", userName, ex.Message);
-                return StatusCode(500, new
+                return StatusCode(StatusCodes.Status500InternalServerError, new
                 {
                     Success = false,
                     Error = "An error occurred while creating the test notification",
@@ -263,8 +263,8 @@ namespace DORBENO.Api.Controllers
 
         [HttpGet("test-connection")]
         [SwaggerOperation(Summary = "Test notification controller connection.")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(401)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         public IActionResult TestConnection()
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -286,7 +286,7 @@ namespace DORBENO.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Test connection failed for user {UserName}: {Error}", userName, ex.Message);
-                return StatusCode(500, new
+                return StatusCode(StatusCodes.Status500InternalServerError, new
                 {
                     Success = false,
                     Error = ex.Message,

@@ -36,10 +36,10 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Retrieves work items from a specified queue.")]
         [ProducesResponseType(
             typeof(DORBENO.Core.Models.CodeResponse<List<DORBENO.Core.DTO.WorkItemListItemDTO>>),
-            200
+            StatusCodes.Status200OK
         )]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetWorkItems([FromQuery] int queueId)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(
@@ -67,10 +67,10 @@ namespace DORBENO.Api.Controllers
         )]
         [ProducesResponseType(
             typeof(DORBENO.Core.Models.CodeResponse<List<DORBENO.Core.DTO.WorkItemInboxListItemDto>>),
-            200
+            StatusCodes.Status200OK
         )]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetWorkItemsForUser()
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(
@@ -98,10 +98,10 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Creates work item.")]
         [ProducesResponseType(
             typeof(DORBENO.Core.Models.Response<List<DORBENO.Core.DTO.WorkItemListItemDTO>>),
-            200
+            StatusCodes.Status200OK
         )]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> CreateWorkItem(
             [FromBody] CreateWorkItemRequest createWorkItemRequest
         )
@@ -133,7 +133,7 @@ namespace DORBENO.Api.Controllers
                     "An error occurred while creating work item for user {UserName}.",
                     userName
                 );
-                return StatusCode(500, "An error occurred while creating the work item.");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while creating the work item.");
             }
         }
 
@@ -141,12 +141,12 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Clones a work item.")]
         [ProducesResponseType(
             typeof(DORBENO.Core.Models.CodeResponse<DORBENO.Core.DTO.WorkItemListItemDTO>),
-            200
+            StatusCodes.Status200OK
         )]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(403)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status403Forbidden)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> CloneWorkItem(
             [FromBody] CloneWorkItemRequest cloneWorkItemRequest
         )
@@ -175,7 +175,7 @@ namespace DORBENO.Api.Controllers
                     "An error occurred while cloning work item for user {UserName}.",
                     userName
                 );
-                return StatusCode(500, "An error occurred while cloning the work item.");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while cloning the work item.");
             }
         }
 
@@ -183,11 +183,11 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Forwards a work-item.")]
         [ProducesResponseType(
             typeof(DORBENO.Core.Models.CodeResponse<DORBENO.Core.DTO.WorkItemListItemDTO>),
-            200
+            StatusCodes.Status200OK
         )]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> ForwardWorkItem(
             [FromBody] ForwardWorkItemRequest forwardWorkItemRequest
         )
@@ -216,16 +216,16 @@ namespace DORBENO.Api.Controllers
                     "An error occurred while forwarding work item for user {UserName}.",
                     userName
                 );
-                return StatusCode(500, "An error occurred while forwarding the work item.");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while forwarding the work item.");
             }
         }
 
         [HttpPatch("{workItemReferenceId:int}/lock")]
         [SwaggerOperation(Summary = "Locks a work-item for a specific user.")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> LockWorkItem([FromRoute] int workItemReferenceId)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(
@@ -268,16 +268,16 @@ namespace DORBENO.Api.Controllers
                     workItemReferenceId,
                     userName
                 );
-                return StatusCode(500, "An error occurred while locking the work item.");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while locking the work item.");
             }
         }
         
         [HttpGet("{workItemReferenceId:int}/isWorkitemLocked")]
         [SwaggerOperation(Summary = "Checks if work item is locked for a specific user.")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> IsLockedForUserByWorkItemReferenceId([FromRoute] int workItemReferenceId)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(
@@ -314,16 +314,16 @@ namespace DORBENO.Api.Controllers
                     workItemReferenceId,
                     userName
                 );
-                return StatusCode(500, "An error occurred while checking work items lock.");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while checking work items lock.");
             }
         }
 
         [HttpPatch("{workItemReferenceId:int}/unlock")]
         [SwaggerOperation(Summary = "Unlocks a work-item.")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> UnlockWorkItem([FromRoute] int workItemReferenceId)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(
@@ -362,7 +362,7 @@ namespace DORBENO.Api.Controllers
                     workItemReferenceId,
                     userName
                 );
-                return StatusCode(500, "An error occurred while unlocking the work item.");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while unlocking the work item.");
             }
         }
         
@@ -390,7 +390,7 @@ namespace DORBENO.Api.Controllers
                     "An error occurred while renaming work item for user {UserName}.",
                     userName
                 );
-                return StatusCode(500, "An error occurred while renaming the work item.");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while renaming the work item.");
             }
         }
 
@@ -399,11 +399,11 @@ namespace DORBENO.Api.Controllers
         [SwaggerOperation(Summary = "Deletes work items and related data (EF, one transaction).")]
         [ProducesResponseType(
             typeof(DORBENO.Core.Models.Response<string>),
-            200
+            StatusCodes.Status200OK
         )]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(401)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status401Unauthorized)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> DeleteWorkItems([FromBody] List<int> workItemIds, CancellationToken ct)
         {
             var userName = OptionsSetup.JwtTokenHelper.GetUserName(HttpContext, _logger, out var error);
@@ -432,7 +432,7 @@ namespace DORBENO.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Error deleting work items for user {UserName}.", userName);
-                return StatusCode(500, "An error occurred while deleting work items.");
+                return StatusCode(StatusCodes.Status500InternalServerError, "An error occurred while deleting work items.");
             }
         }
     }

@@ -24,7 +24,7 @@ namespace DORBENO.Api.Helpers
                 ResponseCode.NotFound => new NotFoundObjectResult(new { Error = response.Message }),
                 ResponseCode.BadRequest => new BadRequestObjectResult(new { Error = response.Message }),
                 ResponseCode.ResourceConflict => new ConflictObjectResult(new { Error = response.Message }),
-                _ => new ObjectResult(new { Error = response.Message }) { StatusCode = 500 }
+                _ => new ObjectResult(new { Error = response.Message }) { StatusCode = StatusCodes.Status500InternalServerError }
             };
         }
     }
